@@ -75,7 +75,7 @@ static class Program
                     else if (type == 0x10) Login(w);
                     else if (type == 0x01) Batch(w, msg);
                     else if (type == 0x03) Rpc(w, msg);
-                    else Done(w, 0xFD, 0, 0, 0);
+                    else Done(w, 0xFD, 0x20, 0, 0);   // ATTENTION acknowledged
                 }
                 Send(stream, ms.ToArray());
             }
@@ -171,38 +171,38 @@ static class Program
 
     static void Rpc(BinaryWriter w, byte[] msg)
     {
-        int p = BitConverter.ToInt32(msg, 0);
-        int nameLength = BitConverter.ToUInt16(msg, p);
-        p += 2;
-        string procName;
-        if (nameLength == 0xFFFF)
-        {
-            procName = BitConverter.ToUInt16(msg, p) == 10 ? "sp_executesql" : "#" + BitConverter.ToUInt16(msg, p);
-            p += 2;
-        }
-        else
-        {
-            procName = Encoding.Unicode.GetString(msg, p, nameLength * 2);
-            p += nameLength * 2;
-        }
-        p += 2;   // option flags
-        var args = new List<(string Name, bool Default, object Value)>();
-        while (p < msg.Length)
-        {
-            int length = msg[p++];
-            string name = Encoding.Unicode.GetString(msg, p, length * 2);
-            p += length * 2;
-            bool isDefault = (msg[p++] & 2) != 0;   // a null Value is sent as 'default'
-            args.Add((name, isDefault, ReadValue(msg, ref p)));
-        }
+        string procName = "";
         try
         {
+            int p = BitConverter.ToInt32(msg, 0);   // past ALL_HEADERS
+            int nameLength = BitConverter.ToUInt16(msg, p);
+            p += 2;
+            if (nameLength == 0xFFFF)   // a procedure id; SqlClient sends 10, sp_executesql
+            {
+                procName = BitConverter.ToUInt16(msg, p) == 10 ? "sp_executesql" : "#" + BitConverter.ToUInt16(msg, p);
+                p += 2;
+            }
+            else
+            {
+                procName = Encoding.Unicode.GetString(msg, p, nameLength * 2);
+                p += nameLength * 2;
+            }
+            p += 2;   // option flags
+            var args = new List<(string Name, bool Default, object Value)>();
+            while (p < msg.Length)
+            {
+                int length = msg[p++];
+                string name = Encoding.Unicode.GetString(msg, p, length * 2);
+                p += length * 2;
+                bool isDefault = (msg[p++] & 2) != 0;   // a null Value is sent as 'default'
+                args.Add((name, isDefault, ReadValue(msg, ref p)));
+            }
             List<object> results;
             if (procName.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
             {
                 string sql = (string)args[0].Value, declared = args.Count > 1 ? (string)args[1].Value : "";
                 var values = new Dictionary<string, object>();
-                foreach (Match d in Regex.Matches(declared ?? "", @"@\w+"))
+                foreach (Match d in Regex.Matches(declared, @"@\w+"))
                 {
                     var arg = args.Skip(2).FirstOrDefault(a => a.Name.Equals(d.Value, StringComparison.OrdinalIgnoreCase));
                     if (arg.Name == null || arg.Default)
@@ -248,7 +248,7 @@ static class Program
     {
         sql = Regex.Replace(sql, @"\bint\s+identity\s*\(\s*1\s*,\s*1\s*\)\s+primary\s+key", "integer primary key", RegexOptions.IgnoreCase);
         sql = Regex.Replace(sql, @"\b(decimal|numeric)\s*\(\s*(\d+)\s*,\s*(\d+)\s*\)", "decimal_$2_$3", RegexOptions.IgnoreCase);   // SQLite reports no (p,s)
-        sql = Regex.Replace(sql, @"'([^']*)'", m => m.Value == "''" ? m.Value : "'" + ToSqlite(m.Groups[1].Value) + "'");
+        sql = Regex.Replace(sql, @"'([^']*)'", m => "'" + ToSqlite(m.Groups[1].Value) + "'");
         using var cmd = Db.CreateCommand();
         cmd.CommandText = sql;
         foreach (var v in values)
