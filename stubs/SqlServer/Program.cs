@@ -80,7 +80,6 @@ static class Program
                 Send(stream, ms.ToArray());
             }
         }
-        catch (EndOfStreamException) { }
         catch (IOException) { }
         client.Close();
     }
@@ -261,10 +260,10 @@ static class Program
             var table = new Table();
             for (int i = 0; i < reader.FieldCount; i++)
             {
-                // i: int, b: bit, d: datetime, m: decimal, n: nvarchar (any other type)
+                // i: int, b: bit, d: datetime, m: decimal, v: varchar, n: nvarchar (any other type)
                 string type = reader.GetDataTypeName(i).ToLowerInvariant();
                 var ps = Regex.Match(type, @"^(?:decimal|numeric)(?:_(\d+)_(\d+))?$");
-                char kind = type.StartsWith("int") ? 'i' : type == "bit" ? 'b' : type == "datetime" ? 'd' : ps.Success ? 'm' : 'n';
+                char kind = type.StartsWith("int") ? 'i' : type == "bit" ? 'b' : type == "datetime" ? 'd' : ps.Success ? 'm' : type == "varchar" ? 'v' : 'n';
                 table.Columns.Add((reader.GetName(i), kind, byte.Parse(ps.Groups[1].Success ? ps.Groups[1].Value : "18"), byte.Parse(ps.Groups[2].Success ? ps.Groups[2].Value : "0")));
             }
             while (reader.Read())
@@ -362,7 +361,7 @@ static class Program
             else if (kind == 'm') w.Write(new byte[] { 0x6A, 17, precision, scale });
             else
             {
-                w.Write((byte)0xE7);
+                w.Write((byte)(kind == 'v' ? 0xA7 : 0xE7));
                 w.Write((ushort)8000);
                 w.Write(Collation);
             }
@@ -374,12 +373,12 @@ static class Program
     {
         if (value == null)
         {
-            if (kind == 'n') w.Write((ushort)0xFFFF);
+            if (kind == 'n' || kind == 'v') w.Write((ushort)0xFFFF);
             else w.Write((byte)0);
         }
-        else if (kind == 'n')
+        else if (kind == 'n' || kind == 'v')
         {
-            var bytes = Encoding.Unicode.GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture));
+            var bytes = (kind == 'v' ? Encoding.Latin1 : Encoding.Unicode).GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture));
             w.Write((ushort)bytes.Length);
             w.Write(bytes);
         }
