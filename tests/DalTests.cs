@@ -51,7 +51,6 @@ public class DalTests
             catid = places.catid, scatid = places.scatid, sid = places.sid, cid = places.cid, SD = day, ED = day.AddDays(30), TStatus = "Open" };
         Assert.Equal(1, dal.fillTenderDetails(b));
         b.Tid = Id(dal.selectTenderdetail(), "Title", title, "TenderId");
-        b.Eid = company.Eid;
         return b;
     }
 
