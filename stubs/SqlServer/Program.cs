@@ -301,7 +301,7 @@ static class Program
             return Encoding.Unicode.GetString(msg, p - n, n);
         }
         byte[] info = { type, msg[p++], 0, 0 };
-        if (type == 0x6A || type == 0x6C)   // DECIMALN, NUMERICN: precision and scale
+        if (type == 0x6C)   // NUMERICN, as SqlClient sends a decimal: precision and scale
         {
             info[2] = msg[p++];
             info[3] = msg[p++];
@@ -312,13 +312,10 @@ static class Program
         if (length == 0) return null;
         switch (type)
         {
-            case 0x26:   // INTN
-                return length == 4 ? BitConverter.ToInt32(msg, at) : length == 8 ? BitConverter.ToInt64(msg, at) : length == 2 ? BitConverter.ToInt16(msg, at) : msg[at];
-            case 0x68:   // BITN
-                return msg[at] != 0;
+            case 0x26:   // INTN, as SqlClient sends an int
+                return BitConverter.ToInt32(msg, at);
             case 0x6F:   // DATETIMN: days since 1900 and 1/300 seconds
                 return Epoch.AddDays(BitConverter.ToInt32(msg, at)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(msg, at + 4) / 0.3));
-            case 0x6A:
             case 0x6C:
                 var magnitude = new byte[16];
                 Array.Copy(msg, at + 1, magnitude, 0, length - 1);
