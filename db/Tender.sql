@@ -1,11 +1,11 @@
 -- Tender database for SQL Server: the tables and stored procedures that src/DAL.cs calls, and the admin account.
 create table State(StateId int identity(1,1) primary key, StateName varchar(50))
 GO
-create table City(CityId int identity(1,1) primary key, CityName varchar(50), StateId int)
+create table City(CityId int identity(1,1) primary key, CityName varchar(50), StateId int references State(StateId))
 GO
 create table Tender_Category(CategoryId int identity(1,1) primary key, CategoryName varchar(50))
 GO
-create table Tender_SubCategory(SubCategoryId int identity(1,1) primary key, SubCategoryName varchar(50), CategoryId int)
+create table Tender_SubCategory(SubCategoryId int identity(1,1) primary key, SubCategoryName varchar(50), CategoryId int references Tender_Category(CategoryId))
 GO
 create table Advertisement(AdvertisementId int identity(1,1) primary key, Title varchar(100), Description varchar(500), Image varchar(200), IsActive int)
 GO

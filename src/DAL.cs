@@ -91,9 +91,14 @@ public class DAL
         cmd.Parameters.AddWithValue("@sid", b1.sid);
         cmd.Connection = cn;
         cn.Open();
-        int i = cmd.ExecuteNonQuery();
-        cn.Close();
-        return i;
+        try
+        {
+            return cmd.ExecuteNonQuery();
+        }
+        finally
+        {
+            cn.Close();
+        }
     }
     #endregion
 
@@ -224,9 +229,14 @@ public class DAL
         cmd.Parameters.AddWithValue("@catid", b1.catid);
         cmd.Connection = cn;
         cn.Open();
-        int i = cmd.ExecuteNonQuery();
-        cn.Close();
-        return i;
+        try
+        {
+            return cmd.ExecuteNonQuery();
+        }
+        finally
+        {
+            cn.Close();
+        }
     }
 
     public DataTable selectsubcat()
@@ -639,7 +649,9 @@ public class DAL
     #region TendersSearch
     public DataTable TendersBySdate(DateTime d1, DateTime d2)
     {
-        da = new SqlDataAdapter("select TD.*,U.CompanyName from Tender_Details as TD inner join User_Profile as U on TD.ProfileId=U.ProfileId where StartingDate >= '" + d1 + "' And StartingDate <= '" + d2 + "' ", cn);
+        da = new SqlDataAdapter("select TD.*,U.CompanyName from Tender_Details as TD inner join User_Profile as U on TD.ProfileId=U.ProfileId where StartingDate >= @d1 And StartingDate <= @d2 ", cn);
+        da.SelectCommand.Parameters.AddWithValue("@d1", d1);
+        da.SelectCommand.Parameters.AddWithValue("@d2", d2);
         dt = new DataTable();
         cn.Open();
         da.Fill(dt);
@@ -648,7 +660,9 @@ public class DAL
     }
     public DataTable TendersByEdate(DateTime d1, DateTime d2)
     {
-        da = new SqlDataAdapter("select TD.*,U.CompanyName from Tender_Details as TD inner join User_Profile as U on TD.ProfileId=U.ProfileId where EndingDate >= '" + d1 + "' And EndingDate <= '" + d2 + "' ", cn);
+        da = new SqlDataAdapter("select TD.*,U.CompanyName from Tender_Details as TD inner join User_Profile as U on TD.ProfileId=U.ProfileId where EndingDate >= @d1 And EndingDate <= @d2 ", cn);
+        da.SelectCommand.Parameters.AddWithValue("@d1", d1);
+        da.SelectCommand.Parameters.AddWithValue("@d2", d2);
         dt = new DataTable();
         cn.Open();
         da.Fill(dt);
@@ -704,7 +718,8 @@ public class DAL
     }
     public DataTable DatewiseTenders(DateTime d1)
     {
-        da = new SqlDataAdapter("select TD.*,U.CompanyName from Tender_Details as TD inner join User_Profile as U on TD.ProfileId=U.ProfileId  where TD.UploadDate = '" + d1 + "' ", cn);
+        da = new SqlDataAdapter("select TD.*,U.CompanyName from Tender_Details as TD inner join User_Profile as U on TD.ProfileId=U.ProfileId  where TD.UploadDate = @d1 ", cn);
+        da.SelectCommand.Parameters.AddWithValue("@d1", d1);
         dt = new DataTable();
         cn.Open();
         da.Fill(dt);

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
+using System.Globalization;
 using System.Linq;
 using Xunit;
 
@@ -73,6 +74,9 @@ public class DalTests
         Assert.Equal(1, dal.deletestate(new BAL { sid = a }));
         Assert.Empty(Rows(dal.selectstate(), "StateId", a));
         Assert.Single(Rows(dal.selectstate(), "StateId", b));
+        dal.fillcity(new BAL { cname = "StCt", sid = b });
+        Assert.Throws<SqlException>(() => dal.deletestate(new BAL { sid = b }));   // a state with cities stays, and so does the DAL
+        Assert.Single(Rows(dal.selectstate(), "StateId", b));
     }
 
     [Fact]
@@ -101,7 +105,10 @@ public class DalTests
         Assert.Equal("CaA2", Rows(dal.selectcat(), "CategoryId", a).Single()["CategoryName"]);
         Assert.Equal(1, dal.deletecategory(new BAL { catid = a }));
         Assert.Empty(Rows(dal.selectcat(), "CategoryId", a));
-        Assert.Single(Rows(dal.selectcat(), "CategoryName", "CaB"));
+        int b = Id(dal.selectcat(), "CategoryName", "CaB", "CategoryId");
+        dal.fillsubcategory(new BAL { scat = "CaSc", catid = b });
+        Assert.Throws<SqlException>(() => dal.deletecategory(new BAL { catid = b }));   // a category with sub-categories stays, and so does the DAL
+        Assert.Single(Rows(dal.selectcat(), "CategoryId", b));
     }
 
     [Fact]
@@ -219,14 +226,23 @@ public class DalTests
             Assert.Single(Rows(t, "TenderId", found.Tid));
             Assert.Empty(Rows(t, "TenderId", notFound.Tid));
         };
-        finds(dal.TendersBySdate(new DateTime(2032, 6, 1), new DateTime(2032, 6, 30)), a, b);
-        finds(dal.TendersByEdate(new DateTime(2032, 9, 1), new DateTime(2032, 9, 30)), b, a);
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("en-GB");   // day-first: the dates must reach the server as dates, not as this text
+        try
+        {
+            finds(dal.TendersBySdate(new DateTime(2032, 6, 1), new DateTime(2032, 6, 30)), a, b);
+            finds(dal.TendersByEdate(new DateTime(2032, 9, 1), new DateTime(2032, 9, 30)), b, a);
+            finds(dal.DatewiseTenders(new DateTime(2032, 8, 20)), b, a);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         finds(dal.TendersByState(p1.sid), a, b);
         finds(dal.TendersByCity(p2.cid), b, a);
         finds(dal.TendersByCategory(p1.catid), a, b);
         finds(dal.TendersByCompany("SeCoB"), b, a);
         finds(dal.ActiveTenders("06/10/2032"), a, b);
-        finds(dal.DatewiseTenders(new DateTime(2032, 8, 20)), b, a);
         finds(dal.SearchTender("SeA"), a, b);
         finds(dal.ArchieveTenders(), b, a);
     }
