@@ -398,8 +398,7 @@ public class DAL
     }
     public DataTable selectCompany()
     {
-        string uty = "Company";
-        cmd = new SqlCommand("select U.*,S.StateName,C.CityName from User_Profile as U inner join State as S on U.StateId=S.StateId inner join City as C on U.CityId=C.CityId where Type='" + uty + "'", cn);
+        cmd = new SqlCommand("select U.*,S.StateName,C.CityName from User_Profile as U inner join State as S on U.StateId=S.StateId inner join City as C on U.CityId=C.CityId where Type='Company'", cn);
         cmd.CommandType = CommandType.Text;
         da = new SqlDataAdapter(cmd);
         dt = new DataTable();
@@ -408,8 +407,7 @@ public class DAL
     }
     public DataTable selectBuyer()
     {
-        string uty = "Buyer";
-        cmd = new SqlCommand("select U.*,S.StateName,C.CityName from User_Profile as U inner join State as S on U.StateId=S.StateId inner join City as C on U.CityId=C.CityId where Type='" + uty + "'", cn);
+        cmd = new SqlCommand("select U.*,S.StateName,C.CityName from User_Profile as U inner join State as S on U.StateId=S.StateId inner join City as C on U.CityId=C.CityId where Type='Buyer'", cn);
         cmd.CommandType = CommandType.Text;
         da = new SqlDataAdapter(cmd);
         dt = new DataTable();
@@ -469,8 +467,7 @@ public class DAL
     #region Tenders
     public DataTable selectcomp()
     {
-        string cty = "Company";
-        da = new SqlDataAdapter("select CompanyName,ProfileId from User_Profile where Type='" + cty + "'", cn);
+        da = new SqlDataAdapter("select CompanyName,ProfileId from User_Profile where Type='Company'", cn);
         dt = new DataTable();
         cn.Open();
         da.Fill(dt);
